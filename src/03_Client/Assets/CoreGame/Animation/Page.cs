@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Page : MonoBehaviour
+{
+    #region Fields
+
+    [SerializeField]
+    private Panel[] panels;
+    #endregion
+}

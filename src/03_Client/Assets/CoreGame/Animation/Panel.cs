@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Panel : MonoBehaviour
+{
+    #region Fields
+    public Move[] moves;
+
+    #endregion
+}

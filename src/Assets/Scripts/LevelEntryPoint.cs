@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LevelEntryPoint : MonoBehaviour {
+	
+	public Vector3 Position{get{return transform.position;}}
+
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class StabberBox : MonoBehaviour, IGameplayBehaviour
+{
+	int playerInRange;
+	public int deathIDX = -1;
+	
+	public Vector3 Position
+	{
+		get { return transform.position; }
+	}
+	
+	public void OnLevelComplete ()
+	{
+	}
+	
+	public void OnLevelBegan ()
+	{
+		
+	}
+	
+	public void ResetLevel ()
+	{
+		
+	}
+	
+	public void OnPlayerDeath ()
+	{
+	}
+	
+	public bool PlayerInRange
+	{
+		get { return playerInRange < 5; }
+	}
+	
+	void FixedUpdate()
+	{
+		playerInRange++;
+	}
+	
+	void OnTriggerStay(Collider col)
+	{
+		if (col.gameObject.layer == 10) // "PlayerHitbox" layer
+		{
+			playerInRange = 0;
+		}
+	}
+}
