@@ -6,7 +6,6 @@ using raldatec;
 // menus (the states refer to what the game is doing; Game in this context
 // meaning "all segments of the game proper, that is, playing a level,
 // successfully or not"):
-public enum MenuState { None, Home, WorldSelect, LevelSelect, Game, Pause, Dead, Options, LevelComplete, Credits }
 public class GameManager : MonoBehaviour {
 	private enum GameLanguage {
 		English,
