@@ -10,6 +10,8 @@ namespace UnityEngine
     {
         // Seconds; set by the start for its placeholder clips.
         public float length { get; set; }
+        // How a state of this clip wraps by default (Unity keeps it on the imported clip).
+        public WrapMode wrapMode { get; set; }
     }
 
     public class AnimationState
@@ -18,6 +20,7 @@ namespace UnityEngine
         {
             this.clip = clip;
             this.name = name;
+            wrapMode = clip.wrapMode;
         }
 
         public string name { get; set; }

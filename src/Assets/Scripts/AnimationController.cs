@@ -24,8 +24,6 @@ public class AnimationController : MonoBehaviour
 		{
 			Anim.AddClip(node.clip, name);
 			state = Anim[name];
-			if (node.loop)
-				state.wrapMode = WrapMode.Loop;
 		}
 		return state;
 	}

@@ -5,5 +5,4 @@ using UnityEngine;
 public class AnimationNode
 {
 	public AnimationClip clip;
-	public bool loop;
 }
