@@ -82,6 +82,7 @@ public class GameStart
             Console.WriteLine("nothing named " + name + " to touch here");
             return false;
         }
+        if (held) Execute("release");
         pointer = node.WorldPosition;
         held = true;
         Frame();

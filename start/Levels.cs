@@ -106,19 +106,19 @@ public static partial class Scenes
         clouds.AddComponent<MeshRenderer>().sharedMaterial = Placeholder("cloudMaterial");
         clouds.AddComponent<CloudScroller>();
 
-        // Left of the entry: a rope, a squishy cell, a neuron, a squishy surface, a net, a mosquito, a stabber, a death zone.
-        Rope rope = Trigger<Rope>(root, "rope", -2.5f, 3f, new Vector3(1f, 0.8f, 1f), Constants.Layer_Rope);
+        // A rope over the way, caught with a jump. Left of the entry: a squishy cell, a neuron, a squishy surface, a net, a mosquito, a stabber, a death zone.
+        Rope rope = Trigger<Rope>(root, "rope", 6.5f, 3.3f, new Vector3(1f, 0.8f, 1f), Constants.Layer_Rope);
         rope.GetComponent<BoxCollider>().center = new Vector3(0f, -1.8f, 0f);
         Transform[] joints = new Transform[4];
         for (int i = 0; i < joints.Length; i++) joints[i] = Child(rope.gameObject, "joint" + i, 0f, -0.8f * i).transform;
         Set(rope, "joints", joints);
         Set(rope, "attachPoint", joints[3]);
 
-        SquishySphereCollider cell = Child(root, "cell", -4.5f, 0.7f).AddComponent<SquishySphereCollider>();
+        SquishySphereCollider cell = Child(root, "cell", -4.5f, 1.9f).AddComponent<SquishySphereCollider>();
         cell.gameObject.layer = Constants.Layer_SquishyCollider;
         SphereCollider sphere = cell.gameObject.AddComponent<SphereCollider>();
         sphere.isTrigger = true;
-        sphere.radius = 0.6f;
+        sphere.radius = 0.5f;
         cell.gameObject.AddComponent<MeshFilter>();
         CircleMesh circle = cell.gameObject.AddComponent<CircleMesh>();
         circle.BuildMeshFromEditor();
