@@ -132,8 +132,8 @@ public class GameStart
                 + F(player.Velocity.x) + ", " + F(player.Velocity.y) + ") " + state);
             Console.WriteLine("bears: " + GameManager.Instance.ActiveLevel.BearCount + " / 3");
         }
-        foreach (AudioSource source in Engine.Objects.SelectMany(go => go.GetComponentsInChildren<AudioSource>()).Distinct())
-            if (source.isPlaying)
+        foreach (AudioSource source in Engine.Objects.Select(go => go.GetComponent<AudioSource>()))
+            if (source != null && source.isPlaying)
                 Console.WriteLine("sound: " + source.clip.name + " volume " + F(source.volume) + " pan " + F(source.pan));
     }
 }

@@ -23,7 +23,9 @@ public class Scratch
             play.Do("wait 1.2");
             Log(P());
             play.Do("tap jump");
-            for (int i = 0; i < 10; i++) { play.Do("wait 0.1"); Log(P()); }
+            var rc = GameObject.Find("rope").GetComponent<BoxCollider>();
+            var pc = PlayerControl.Instance.GetComponent<BoxCollider>();
+            for (int i = 0; i < 10; i++) { play.Do("wait 0.1"); Log(P() + " rt " + Scenes.Get<float>(PlayerControl.Instance, "ropeTimer") + " rb " + V(rc.bounds.min) + V(rc.bounds.max) + " pb " + V(pc.bounds.min) + V(pc.bounds.max) + " layer " + rc.gameObject.layer + " trig " + rc.isTrigger + " active " + rc.gameObject.activeInHierarchy + rc.enabled); }
             play.Do("tap jump");
             Log("jumped " + P());
             play.Do("wait 0.6");
