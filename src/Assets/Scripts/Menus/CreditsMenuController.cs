@@ -30,6 +30,7 @@ public class CreditsMenuController: MenuController
             screens[i].Transparency = 0.0f;
 
         currentPage = 0;
+        timer = 0.0f;
         lastTime = Time.realtimeSinceStartup;
 
         yield return 0;
