@@ -162,7 +162,7 @@ namespace UnityEngine
         static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines)
-                if (c.owner == owner || ReferenceEquals(c.owner, owner)) c.done = true;
+                if (ReferenceEquals(c.owner, owner)) c.done = true;
         }
 
         internal static void QueueDestroy(Object obj) { pendingDestroy.Add(obj); }
