@@ -132,20 +132,10 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { bools[name] = value; }
 
-        public bool GetBool(string name)
-        {
-            bool value;
-            bools.TryGetValue(name, out value);
-            return value;
-        }
+        public bool GetBool(string name) { return bools.GetValueOrDefault(name); }
 
         public void SetFloat(string name, float value) { floats[name] = value; }
 
-        public float GetFloat(string name)
-        {
-            float value;
-            floats.TryGetValue(name, out value);
-            return value;
-        }
+        public float GetFloat(string name) { return floats.GetValueOrDefault(name); }
     }
 }

@@ -39,12 +39,7 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Values[key] = value; }
 
-        public static int GetInt(string key)
-        {
-            int value;
-            Values.TryGetValue(key, out value);
-            return value;
-        }
+        public static int GetInt(string key) { return Values.GetValueOrDefault(key); }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
 

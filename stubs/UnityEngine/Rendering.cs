@@ -83,30 +83,13 @@ namespace UnityEngine
 
         public void SetVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
 
-        public Vector4 GetVector(string propertyName)
-        {
-            Vector4 value;
-            vectors.TryGetValue(propertyName, out value);
-            return value;
-        }
+        public Vector4 GetVector(string propertyName) { return vectors.GetValueOrDefault(propertyName); }
 
         public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
 
-        public Color GetColor(string propertyName)
-        {
-            Color value;
-            colors.TryGetValue(propertyName, out value);
-            return value;
-        }
-
         public void SetTextureOffset(string propertyName, Vector2 offset) { textureOffsets[propertyName] = offset; }
 
-        public Vector2 GetTextureOffset(string propertyName)
-        {
-            Vector2 value;
-            textureOffsets.TryGetValue(propertyName, out value);
-            return value;
-        }
+        public Vector2 GetTextureOffset(string propertyName) { return textureOffsets.GetValueOrDefault(propertyName); }
     }
 
     // Global shader properties.
@@ -117,21 +100,7 @@ namespace UnityEngine
 
         public static void SetGlobalVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
 
-        public static Vector4 GetGlobalVector(string propertyName)
-        {
-            Vector4 value;
-            vectors.TryGetValue(propertyName, out value);
-            return value;
-        }
-
         public static void SetGlobalFloat(string propertyName, float value) { floats[propertyName] = value; }
-
-        public static float GetGlobalFloat(string propertyName)
-        {
-            float value;
-            floats.TryGetValue(propertyName, out value);
-            return value;
-        }
     }
 
     public class Renderer : Component
