@@ -1,6 +1,7 @@
 // The start: does the phone's and the Unity player's part. It builds the scenes, runs the frames
 // (60 a second), takes touches typed on standard input and prints the screen.
 // Commands, one a line: wait SECONDS, tap NAME, press NAME, drag NAME DX DY, release, look, quit.
+// Arguments: "debug" and "trailer" turn on GameManager's scene settings of those names.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -12,19 +13,22 @@ public class GameStart
     bool held;
     string lastState;
 
-    // A fresh game at its splash scene.
-    public GameStart()
+    // A fresh game at its splash scene, with the scene settings named.
+    public GameStart(params string[] settings)
     {
         Engine.Reset();
+        Scenes.DebugMode = settings.Contains("debug");
+        Scenes.TrailerMode = settings.Contains("trailer");
         Scenes.Register();
         Engine.LoadScene(0);
     }
 
     public static void Main(string[] args)
     {
-        GameStart game = new GameStart();
+        GameStart game = new GameStart(args);
         string line;
         while ((line = Console.ReadLine()) != null && game.Execute(line)) { }
+        PlayerPrefs.Save();   // as Unity's player does when the application quits
     }
 
     public string State
@@ -134,6 +138,6 @@ public class GameStart
         }
         foreach (AudioSource source in Engine.Objects.Select(go => go.GetComponent<AudioSource>()))
             if (source != null && source.isPlaying)
-                Console.WriteLine("sound: " + source.clip.name + " volume " + F(source.volume) + " pan " + F(source.pan));
+                Console.WriteLine("sound: " + source.clip.name + " volume " + F(source.volume * AudioListener.volume) + " pan " + F(source.pan));
     }
 }

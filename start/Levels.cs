@@ -106,13 +106,15 @@ public static partial class Scenes
         clouds.AddComponent<MeshRenderer>().sharedMaterial = Placeholder("cloudMaterial");
         clouds.AddComponent<CloudScroller>();
 
-        // A rope over the way, caught with a jump. Left of the entry: a squishy cell, a neuron, a squishy surface, a net, a mosquito, a stabber, a death zone.
+        // A rope over the way, caught with a jump. Left of the entry: an acid pool to jump over, a squishy cell, a neuron, a squishy surface, a net, a mosquito, a stabber.
         Rope rope = Trigger<Rope>(root, "rope", 6.5f, 3.3f, new Vector3(1f, 0.8f, 1f), Constants.Layer_Rope);
         rope.GetComponent<BoxCollider>().center = new Vector3(0f, -1.8f, 0f);
         Transform[] joints = new Transform[4];
         for (int i = 0; i < joints.Length; i++) joints[i] = Child(rope.gameObject, "joint" + i, 0f, -0.8f * i).transform;
         Set(rope, "joints", joints);
         Set(rope, "attachPoint", joints[3]);
+
+        Set(Trigger<DeathZone>(root, "acidPool", -2.5f, 0f, new Vector3(0.5f, 0.4f, 1f)), "acid", true);
 
         SquishySphereCollider cell = Child(root, "cell", -4.5f, 1.9f).AddComponent<SquishySphereCollider>();
         cell.gameObject.layer = Constants.Layer_SquishyCollider;
@@ -174,8 +176,6 @@ public static partial class Scenes
         Set(chain, "jointChain", chainJoints);
         Set(chain, "stabberBox", stabber);
         Fill(chain);
-
-        Set(Trigger<DeathZone>(root, "deathZone", -21f, 0.5f, new Vector3(1f, 2f, 1f)), "acid", true);
 
         manager.SetDeathIDs();
     }

@@ -286,9 +286,10 @@ public class LevelTests
     {
         using (Play play = InLevel.Enter())
         {
-            InLevel.Put("EnvironmentDeath-0", 0.5f);
-            Assert.Contains("Analytics: /Nightmare/World_1/Level_1 Death Environment-0 1", play.Do("wait 4"));
+            // the acid pool lies left of the entry
+            Assert.Contains("Analytics: /Nightmare/World_1/Level_1 Death Environment-0 1", play.Do("drag joystick -60 0", "wait 2", "release", "wait 4"));
             Assert.Equal("Dead", play.State);
+            Assert.True(P.Acid);
             Assert.StartsWith("Today 1.4 million", InLevel.Ui<UITextNode>("deathMenu/text").Text);
             play.Do("tap onResume", "wait 1");
             Assert.Equal("Game", play.State);
@@ -444,6 +445,8 @@ public class LevelTests
             AudioSource flow = Engine.Objects.First(go => go.name == "flowSource").GetComponent<AudioSource>();
             Assert.True(flow.volume > 0.1f);
             Assert.True(flow.isPlaying, "the flow source plays " + (flow.clip == null ? "no clip" : flow.clip.name));
+            InLevel.Put(0f, 0.3f);
+            Assert.DoesNotContain("flowLoop", play.Do("wait 3", "look"));
         }
     }
 

@@ -58,9 +58,9 @@ public class MenuRuleTests
         using (Play play = new Play(saved))
         {
             play.Do("wait 1", "tap onTap", "wait 1.5");
-            Assert.Equal("complete: 100%", MenuTests.Node<UITextNode>("worldMenu/percent1").Text);
-            Assert.Equal("complete: 96%", MenuTests.Node<UITextNode>("worldMenu/percent2").Text);
-            Assert.Equal("62 / 63", MenuTests.Node<UITextNode>("worldMenu/bearCounter").Text);
+            Assert.Equal("complete: 100%", MenuTests.Node<UITextNode>("worldMenu/group/percent1").Text);
+            Assert.Equal("complete: 96%", MenuTests.Node<UITextNode>("worldMenu/group/percent2").Text);
+            Assert.Equal("62 / 63", MenuTests.Node<UITextNode>("worldMenu/group/bearCounter").Text);
         }
     }
 
@@ -71,7 +71,7 @@ public class MenuRuleTests
         {
             play.Do("wait 1", "tap optionsTap", "wait 1.5", "tap resetData", "tap resetData", "tap back", "wait 2");
             play.Do("tap optionsTap", "wait 1.5", "tap resetData");
-            Assert.Equal("Really, Reset Save Data?", MenuTests.Node<UITextNode>("optionsMenu/resetText").Text);
+            Assert.Equal("Really, Reset Save Data?", MenuTests.Node<UITextNode>("optionsMenu/group/resetText").Text);
             Assert.Equal(3, PlayerPrefs.GetInt("W:0_L:0_Stars"));
             play.Do("tap resetData", "tap resetData");
             Assert.False(PlayerPrefs.HasKey("W:0_L:0_Stars"));

@@ -7,7 +7,7 @@ using Xunit;
 // The menu jobs of DESIGN.md (1-4, 8, 10, 11, 13), each driven as a player would through the start.
 public class MenuTests
 {
-    // A UI node under GUIRoot by its path of names, shown or not, e.g. "optionsMenu/audioControlsText".
+    // A UI node under GUIRoot by its path of names, shown or not, e.g. "optionsMenu/group/audioControlsText".
     internal static T Node<T>(string path) where T : Component
     {
         return GameObject.Find("GUIRoot").transform.Find(path).GetComponent<T>();
@@ -15,7 +15,7 @@ public class MenuTests
 
     internal static bool Locked(string menu, int level)
     {
-        return Node<UITransformNode>(menu + "/level" + level + "/lockIcon").Transparency == 1f;
+        return Node<UITransformNode>(menu + "/group/level" + level + "/lockIcon").Transparency == 1f;
     }
 
     [Fact]
@@ -46,8 +46,8 @@ public class MenuTests
             Assert.Equal(2, PlayerPrefs.GetInt("W:0_L:3_Stars"));
             Assert.False(PlayerPrefs.HasKey("W:0_L:1_Stars"));
             Assert.Equal(0f, AudioListener.volume);
-            Assert.Equal("Disabled", Node<UITextNode>("optionsMenu/audioControlsText").Text);
-            Assert.Equal("Hidden", Node<UITextNode>("optionsMenu/screenControlsText").Text);
+            Assert.Equal("Disabled", Node<UITextNode>("optionsMenu/group/audioControlsText").Text);
+            Assert.Equal("Hidden", Node<UITextNode>("optionsMenu/group/screenControlsText").Text);
             Assert.Contains("sound: musicTrack0 ", play.Do("look"));
         }
     }
@@ -78,9 +78,9 @@ public class MenuTests
         using (Play play = new Play("VERSION=2\nW:0_L:0_Stars=3\nW:0_L:1_Stars=2\nW:1_L:0_Stars=1"))
         {
             play.Do("wait 1", "tap onTap", "wait 1.5");
-            Assert.Equal("complete: 13%", Node<UITextNode>("worldMenu/percent1").Text);
-            Assert.Equal("complete: 3%", Node<UITextNode>("worldMenu/percent2").Text);
-            Assert.Equal("6 / 63", Node<UITextNode>("worldMenu/bearCounter").Text);
+            Assert.Equal("complete: 13%", Node<UITextNode>("worldMenu/group/percent1").Text);
+            Assert.Equal("complete: 3%", Node<UITextNode>("worldMenu/group/percent2").Text);
+            Assert.Equal("6 / 63", Node<UITextNode>("worldMenu/group/bearCounter").Text);
 
             play.Do("tap back", "wait 2");
             Assert.Equal("Home", play.State);
@@ -98,14 +98,14 @@ public class MenuTests
         {
             play.Do("wait 1", "tap onTap", "wait 1.5", "tap world1", "wait 1.5");
             Assert.Equal(new[] { "bearOn", "bearOn", "bearOff" },
-                new[] { 1, 2, 3 }.Select(b => Node<UITextureNode>("levelMenu1/level1/bear" + b).Texture.name));
+                new[] { 1, 2, 3 }.Select(b => Node<UITextureNode>("levelMenu1/group/level1/bear" + b).Texture.name));
             Assert.False(Locked("levelMenu1", 2));
             Assert.True(Locked("levelMenu1", 3));
-            UITextNode needs = Node<UITextNode>("levelMenu1/level3/lockCount");
+            UITextNode needs = Node<UITextNode>("levelMenu1/group/level3/lockCount");
             Assert.Equal("4", needs.Text);
             Assert.Equal(1f, needs.Transparency);
 
-            UITransformNode lockIcon = Node<UITransformNode>("levelMenu1/level3/lockIcon");
+            UITransformNode lockIcon = Node<UITransformNode>("levelMenu1/group/level3/lockIcon");
             Vector2 rest = lockIcon.Position;
             play.Do("tap level3", "wait 0.1");
             Assert.NotEqual(rest.x, lockIcon.Position.x);
@@ -160,8 +160,8 @@ public class MenuTests
         using (Play play = new Play("VERSION=2\nW:0_L:0_Stars=3"))
         {
             play.Do("wait 1", "tap optionsTap", "wait 1.5");
-            UITextNode screen = Node<UITextNode>("optionsMenu/screenControlsText");
-            UITextNode audio = Node<UITextNode>("optionsMenu/audioControlsText");
+            UITextNode screen = Node<UITextNode>("optionsMenu/group/screenControlsText");
+            UITextNode audio = Node<UITextNode>("optionsMenu/group/audioControlsText");
             Assert.Equal("Visible", screen.Text);
             Assert.Equal("Enabled", audio.Text);
             play.Do("tap onScreenControls", "tap audio");
@@ -173,7 +173,7 @@ public class MenuTests
             Assert.Equal(1f, AudioListener.volume);
             play.Do("tap audio");
 
-            UITextNode reset = Node<UITextNode>("optionsMenu/resetText");
+            UITextNode reset = Node<UITextNode>("optionsMenu/group/resetText");
             play.Do("tap resetData");
             Assert.Equal("Really, Reset Save Data?", reset.Text);
             play.Do("tap resetData");
@@ -190,8 +190,8 @@ public class MenuTests
         using (Play again = new Play(saved))
         {
             again.Do("wait 1");
-            Assert.Equal("Hidden", Node<UITextNode>("optionsMenu/screenControlsText").Text);
-            Assert.Equal("Disabled", Node<UITextNode>("optionsMenu/audioControlsText").Text);
+            Assert.Equal("Hidden", Node<UITextNode>("optionsMenu/group/screenControlsText").Text);
+            Assert.Equal("Disabled", Node<UITextNode>("optionsMenu/group/audioControlsText").Text);
             Assert.Equal(0f, AudioListener.volume);
             Assert.False(PlayerPrefs.HasKey("W:0_L:0_Stars"));
         }
@@ -252,7 +252,7 @@ public class MenuTests
 
             play.Do("wait 1", "tap quit", "wait 1.5");
             Assert.Equal("LevelSelect", play.State);
-            Assert.Equal("3 / 63", Node<UITextNode>("levelMenu1/bearCounter").Text);
+            Assert.Equal("3 / 63", Node<UITextNode>("levelMenu1/group/bearCounter").Text);
             Assert.False(Locked("levelMenu1", 2));
             Assert.True(Locked("levelMenu1", 3));
         }

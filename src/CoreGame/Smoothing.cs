@@ -10,7 +10,14 @@ public static class Smoothing
 		float decay = (float)System.Math.Exp(-omega * deltaTime);
 		float temp = (velocity + omega * x) * deltaTime;
 		velocity = (velocity - omega * temp) * decay;
-		return target + (x + temp) * decay;
+		float result = target + (x + temp) * decay;
+		// Arrived once what is left of the distance and the speed is negligible.
+		if (Mathf.Abs(result - target) < 1e-4f && Mathf.Abs(velocity) < 1e-4f)
+		{
+			velocity = 0f;
+			return target;
+		}
+		return result;
 	}
 	
 	public static float SinusoidalEaseOut(float t)
