@@ -1,6 +1,6 @@
 // The start: does the phone's and the Unity player's part. It builds the scenes, runs the frames
 // (60 a second), takes touches typed on standard input and prints the screen.
-// Commands, one a line: wait SECONDS, tap NAME, press NAME, drag NAME DX DY, release, look, quit.
+// Commands, one a line: wait SECONDS, tap NAME, press NAME, drag NAME DX DY, release, right, look, quit.
 // Arguments: "debug" and "trailer" turn on GameManager's scene settings of those names.
 using System;
 using System.Globalization;
@@ -47,6 +47,7 @@ public class GameStart
             case "quit": return false;
             case "look": Look(); return true;
             case "release": held = false; Frame(); return true;
+            case "right": Frame(true); Frame(); return true;
             case "wait":
                 if (words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
                 {
@@ -71,7 +72,7 @@ public class GameStart
                 }
                 break;
         }
-        Console.WriteLine("unknown command: " + line.Trim() + " (wait SECONDS, tap NAME, press NAME, drag NAME DX DY, release, look, quit)");
+        Console.WriteLine("unknown command: " + line.Trim() + " (wait SECONDS, tap NAME, press NAME, drag NAME DX DY, release, right, look, quit)");
         return true;
     }
 
@@ -93,9 +94,10 @@ public class GameStart
         return true;
     }
 
-    void Frame()
+    // One frame with the pointer where it is; rightButton holds the right mouse button down in it.
+    void Frame(bool rightButton = false)
     {
-        Input.SetPointer(new Vector2(pointer.x * UICamera.UIScale, Screen.height - pointer.y * UICamera.UIScale), held, false);
+        Input.SetPointer(new Vector2(pointer.x * UICamera.UIScale, Screen.height - pointer.y * UICamera.UIScale), held, rightButton);
         Engine.RunFrame();
         if (State != lastState) Console.WriteLine("menu: " + (lastState = State));
     }
@@ -116,6 +118,7 @@ public class GameStart
             if (texture != null && texture.RelativeSize.x < 1f) line += " filled " + F(texture.RelativeSize.x);
             if (node.WorldTransparency < 0.995f) line += " alpha " + F(node.WorldTransparency);
             Animation animation = node.GetComponent<Animation>();
+            if (animation != null) line += " at (" + F(node.Position.x) + ", " + F(node.Position.y) + ")";
             if (animation != null && animation.isPlaying) line += " moving";
             Console.WriteLine(line);
         }

@@ -451,6 +451,16 @@ public class LevelTests
     }
 
     [Fact]
+    public void Sound_WalkingPlaysFootstepsAndStandingStillNone()
+    {
+        using (Play play = InLevel.Enter())
+        {
+            Assert.DoesNotContain("sound: footstep", play.Do("wait 1", "look"));
+            Assert.Contains("sound: footstep", play.Do("drag joystick 60 0", "wait 1", "look"));
+        }
+    }
+
+    [Fact]
     public void Sound_TrailerModeKeepsMusicOff()
     {
         using (Play play = new Play())
@@ -464,36 +474,15 @@ public class LevelTests
     // ---- job 14: UI animation parts ----
 
     [Fact]
-    public void Ui_FacadeAppliesOnlyTheAnimatedAxis()
+    public void Ui_TimelineSlidesItsNodeOnLeftClickAndBackOnRightClickOnlyOnTheAnimatedAxis()
     {
-        using (Play play = new Play())
+        using (Play play = InLevel.Enter())
         {
-            play.Do("wait 1");
-            UIAnimationFacade facade = Play.Find<UIAnimationFacade>("homeTimeline");
-            UITransformNode node = facade.GetComponent<UITransformNode>();
-            node.Position = new Vector2(10f, 20f);
-            facade.position.y = 300f;
-            play.Do("wait 0.1");
-            Assert.Equal(new Vector2(10f, 300f), node.Position);
-        }
-    }
-
-    [Fact]
-    public void Ui_TimelinePlaysForwardOnLeftClickAndBackOnRightClick()
-    {
-        using (Play play = new Play())
-        {
-            play.Do("wait 1");
-            AnimationState move = Play.Find<Animation>("homeTimeline")["onMoveActive"];
-            Input.SetPointer(new Vector2(5f, 5f), true, false);
-            Engine.RunFrame();
-            Assert.True(move.enabled);
-            Assert.Equal(1f, move.speed);
-            Input.SetPointer(new Vector2(5f, 5f), false, true);
-            Engine.RunFrame();
-            Assert.True(move.enabled);
-            Assert.Equal(-2.5f, move.speed);
-            Assert.Equal(move.length, move.time);
+            InLevel.Ui<UITransformNode>("gameMenu/timeline").Position = new Vector2(468f, 100f);
+            Assert.Matches(@"timeline at \(5\d\d\.\d\d, 100\.00\) moving", play.Do("tap jump", "wait 0.5", "look"));
+            Assert.Contains("timeline at (668.00, 100.00)" + Environment.NewLine, play.Do("wait 1", "look"));
+            Assert.Matches(@"timeline at \(6\d\d\.\d\d, 100\.00\) moving", play.Do("right", "look"));
+            Assert.Contains("timeline at (468.00, 100.00)" + Environment.NewLine, play.Do("wait 0.5", "look"));
         }
     }
 }
