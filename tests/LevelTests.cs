@@ -105,6 +105,27 @@ public class LevelTests
             play.Do("wait 3");
             Assert.InRange(P.Position.y, 0.2f, 0.45f);
             Assert.True(P.Grounded);
+            // turned over, the floor pushes down
+            InLevel.Get("floor").transform.rotation = Quaternion.AngleAxis(180f, Vector3.right);
+            InLevel.Put(-1f, 0.3f);
+            play.Do("wait 0.1");
+            Assert.True(P.Velocity.y < -0.1f);
+        }
+    }
+
+    [Fact]
+    public void Elements_SquishySurfacePushesAlongItsNormalTurnedWithIt()
+    {
+        using (Play play = InLevel.Enter())
+        {
+            InLevel.Put("squishySurface", 0.3f);
+            play.Do("wait 0.1");
+            Assert.True(P.Velocity.y > 0.1f);
+            // turned over, the surface pushes down
+            InLevel.Get("squishySurface").transform.rotation = Quaternion.AngleAxis(180f, Vector3.forward);
+            InLevel.Put("squishySurface", 0.3f);
+            play.Do("wait 0.1");
+            Assert.True(P.Velocity.y < -0.1f);
         }
     }
 
@@ -274,6 +295,15 @@ public class LevelTests
     {
         using (Play play = InLevel.Enter())
         {
+            // in its reach but out of its strike, and away again: the chain turns to the player and back to rest
+            Transform joint = InLevel.Get("stabber_01_Jnt").transform;
+            Vector3 rest = joint.up;
+            InLevel.Put(InLevel.Get("stabber").transform.position.x - 2.5f, 0.3f);
+            play.Do("wait 0.5");
+            Assert.True((joint.up - rest).magnitude > 1f);
+            InLevel.Put(0f, 0.3f);
+            play.Do("wait 1");
+            Assert.True((joint.up - rest).magnitude < 0.01f);
             InLevel.Put("stabber", 0.3f);
             Assert.Contains("Analytics: /Nightmare/World_1/Level_1 Death Stabber-", play.Do("wait 1"));
             Assert.Equal("Dead", play.State);

@@ -63,6 +63,8 @@ namespace UnityEngine
             return ReferenceEquals(parentTransform, null) ? p : parentTransform.TransformPoint(p);
         }
 
+        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
+
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = ReferenceEquals(parentTransform, null) ? point : parentTransform.InverseTransformPoint(point);

@@ -23,6 +23,7 @@ public class SquishyMeshCollider : MonoBehaviour
         {
             SplineMeshSlice nearestSlice = splineMesh.FindClosestSlice(r.Position);
             Vector3 position = transform.InverseTransformPoint(r.Position);
+            Vector3 normal = transform.TransformDirection(nearestSlice.Normal);
 
             Vector2 vectorToColVertex = (Vector2)(nearestSlice.Point - position);
             
@@ -45,11 +46,11 @@ public class SquishyMeshCollider : MonoBehaviour
             PlayerControl playerControl = col.gameObject.GetComponent<PlayerControl>();
             if (playerControl != null)
             {
-                playerControl.SetGroundNormal(nearestSlice.Normal);
+                playerControl.SetGroundNormal(normal);
             }
 
-            float gravityProjectionFactor = - Vector2.Dot(nearestSlice.Normal, r.GravityDirection);
-            Vector2 force = p * this.force * nearestSlice.Normal + gravityProjectionFactor*r.Gravity * -0.8f;
+            float gravityProjectionFactor = - Vector2.Dot(normal, r.GravityDirection);
+            Vector2 force = p * this.force * normal + gravityProjectionFactor*r.Gravity * -0.8f;
             r.Repel(force);
         }
     }

@@ -44,7 +44,7 @@ public class SquishySurfaceCollider : MonoBehaviour
             }
 
             Vector2 colVertex = vertices[colVertexIndex];
-            Vector3 colNormal = normals[colVertexIndex];
+            Vector3 colNormal = transform.TransformDirection(normals[colVertexIndex]);
             
             Vector2 vecToVertex = colVertex - position;
             float distanceToVertex = (vecToVertex).magnitude;

@@ -17,6 +17,7 @@ public class StabberChain : MonoBehaviour
 	void Start ()
 	{
 		transform = GetComponent<Transform>();
+		initialRotation = jointChain[0].rotation;
 	}
 	
 	// Update is called once per frame

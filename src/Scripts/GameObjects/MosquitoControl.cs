@@ -185,6 +185,7 @@ public class MosquitoControl : RigidbodyControl, IGameplayBehaviour
 				if (mode == MosquitoMode.Pursuit) {
 						
 						mosquitoAnimator.SetBool("Engage", true);
+						force = pursuitForce;
 						targetPosition = mosquitoTrack.transform.InverseTransformPoint(playerPosition);
 						toTarget = this.targetPosition - currentPosition;
 						

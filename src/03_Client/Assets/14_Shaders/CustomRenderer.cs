@@ -52,8 +52,8 @@ public class CustomRenderer : MonoBehaviour, IGameplayBehaviour
 
     public void SetMaterial(Material m)
     {
-        renderer.sharedMaterial = m;
-        mat = renderer.sharedMaterial;
+        meshRenderer.sharedMaterial = m;
+        mat = meshRenderer.sharedMaterial;
     }
 
     void Awake()

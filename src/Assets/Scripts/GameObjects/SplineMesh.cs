@@ -151,7 +151,7 @@ public class SplineMesh : MonoBehaviour, IGameplayBehaviour
 				normal = Vector3.Cross (tangent.normalized, Vector3.forward).normalized;
 
 				SplineMeshSlice lastSlice = new SplineMeshSlice ();
-				lastSlice.T = 0;
+				lastSlice.T = 1;
 				lastSlice.Point = end;
 				lastSlice.Normal = -normal;
 				lastSlice.Width = 0.25f;

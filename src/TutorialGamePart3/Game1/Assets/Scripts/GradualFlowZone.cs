@@ -49,7 +49,7 @@ public class GradualFlowZone: FlowZone, IGameplayBehaviour
 
 	public override Vector2 MaxFlow()
 	{
-		return GetFlow(transform.position);
+		return GetFlow(Vector2.zero);
 	}
 
 	void OnDrawGizmos()
@@ -71,9 +71,9 @@ public class GradualFlowZone: FlowZone, IGameplayBehaviour
 				for(int j = 0; j < numVerticalSteps; j++)
 				{
 					Vector2 origin = new Vector2(rayStart.x, verticalStep);
-					Vector2 direction = new Vector2(rayStart.x + flowPower * 0.2f + 0.05f, verticalStep);
+					flowPower = GetFlow(origin).magnitude/maxPower;
 
-					flowPower = GetFlow(transform.TransformPoint(origin)).magnitude/maxPower;
+					Vector2 direction = new Vector2(rayStart.x + flowPower * 0.2f + 0.05f, verticalStep);
 				
 					Gizmos.color = new Color(flowPower, 1, 1);
 					Gizmos.DrawLine(transform.TransformPoint(origin), transform.TransformPoint(direction));

@@ -65,7 +65,7 @@ public class CustomParticleSystem : MonoBehaviour
         numParticles = (int)(emissionRate * particleLifetimeMax) + 1;
         globalTime = Time.time;
 		currentEmissionIdx = 0;
-		previousEmissionTime = 0.0f;
+		previousEmissionTime = Time.time;
 		CreateMesh();
 	}
 
