@@ -25,7 +25,7 @@ public class LevelExitPoint : MonoBehaviour, IGameplayBehaviour {
 	
 	private void OnTriggerEnter(Collider col)
 	{
-		if(col.gameObject.layer == 10)
+		if(col.gameObject.layer == Constants.Layer_Player)
 		{
 			if(OnPlayerExit != null)
 			{

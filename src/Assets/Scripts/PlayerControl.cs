@@ -473,14 +473,14 @@ public class PlayerControl : RigidbodyControl
     {
         GameObject go = other.gameObject;
         // Flow zone
-        if (go.layer == 11)
+        if (go.layer == Constants.Layer_Flow)
         {
             FlowZone fz = go.GetComponent<FlowZone>();
             Vector2 flowForce = fz.GetFlow((Vector2)go.transform.InverseTransformPoint(transform.position));
             rigidbody.AddForce(Time.deltaTime*GameManager.PhysicsFrameRate*new Vector3(flowForce.x, flowForce.y, 0));
             SoundEffects.Instance.SetFlowStrength(flowForce.magnitude / fz.MaxPower);
         }
-        else if (go.layer == 9)
+        else if (go.layer == Constants.Layer_SquishyCollider)
         {
             if (rigidbody.drag != 3f)
             {
@@ -493,7 +493,7 @@ public class PlayerControl : RigidbodyControl
             }
             
         }
-        else if (go.layer == 12)
+        else if (go.layer == Constants.Layer_SquishySurface)
         {
             if (rigidbody.drag != 3f)
             {
@@ -506,17 +506,17 @@ public class PlayerControl : RigidbodyControl
             }
         }
         // Mosquito net
-        else if (go.layer == 13)
+        else if (go.layer == Constants.Layer_MosquitoNet)
         {
             inMosquitoNet = true;
             wasInMosquitoNet = true;
         }
         // Rope
-        else if (go.layer == 14)
+        else if (go.layer == Constants.Layer_Rope)
         {
             if (attachedRope == null)
             {
-                if (ropeTimer > 1)
+                if (ropeTimer > ROPE_TIMEOUT)
                 {
                     Rope r = go.GetComponent<Rope>();
                     AttachToRope(r);

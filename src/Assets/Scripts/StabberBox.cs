@@ -40,7 +40,7 @@ public class StabberBox : MonoBehaviour, IGameplayBehaviour
 	
 	void OnTriggerStay(Collider col)
 	{
-		if (col.gameObject.layer == 10) // "PlayerHitbox" layer
+		if (col.gameObject.layer == Constants.Layer_Player) // "PlayerHitbox" layer
 		{
 			playerInRange = 0;
 		}

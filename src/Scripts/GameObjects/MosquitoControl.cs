@@ -217,7 +217,7 @@ public class MosquitoControl : RigidbodyControl, IGameplayBehaviour
 				PlayerControl plc = col.gameObject.GetComponent<PlayerControl>();
 				if (plc != null && mosquitoAnimator.GetFloat("Deadly") > .1f) {
 						mode = MosquitoMode.Attack;
-						if (!PlayerControl.Instance.InMosquitoNet && col.gameObject.layer == 10 && !this.stunned) {
+						if (!PlayerControl.Instance.InMosquitoNet && col.gameObject.layer == Constants.Layer_Player && !this.stunned) {
 								PlayerLogic pl = col.gameObject.GetComponent<PlayerLogic>();
 								if (pl != null) {
 					mosquitoAnimator.SetBool("Attack", true);
