@@ -476,7 +476,7 @@ public class PlayerControl : RigidbodyControl
         if (go.layer == Constants.Layer_Flow)
         {
             FlowZone fz = go.GetComponent<FlowZone>();
-            Vector2 flowForce = fz.GetFlow((Vector2)go.transform.InverseTransformPoint(transform.position));
+            Vector2 flowForce = fz.GetFlow(go.transform.InverseTransformPoint(transform.position));
             rigidbody.AddForce(Time.deltaTime*GameManager.PhysicsFrameRate*new Vector3(flowForce.x, flowForce.y, 0));
             SoundEffects.Instance.SetFlowStrength(flowForce.magnitude / fz.MaxPower);
         }

@@ -27,7 +27,7 @@ public class Rope : MonoBehaviour
 	
 	public Vector2 Position
 	{
-		get { return (Vector2)attachPoint.position; }
+		get { return attachPoint.position; }
 	}
 	
 	public float amplitude = 45;

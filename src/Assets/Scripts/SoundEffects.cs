@@ -110,19 +110,19 @@ public class SoundEffects : MonoBehaviour
 	public void PlayCellBounce (Vector3 position, float radius)
 	{
 		float pitch = Mathf.Clamp(1 - 0.5f*radius, 0.25f, 1.25f); 
-		PlaySound (cellBounce, 1.0f, pitch, (Vector2)position);
+		PlaySound (cellBounce, 1.0f, pitch, position);
 	}
 	
 	public void PlayCellCompress (Vector3 position, float radius, float volume)
 	{
 		float pitch = Mathf.Clamp(1 - 0.5f*radius, 0.25f, 1.25f); 
-		PlaySound (cellCompress, volume, pitch, (Vector2)position);
+		PlaySound (cellCompress, volume, pitch, position);
 	}
 	
 	public void PlayCellRelease(Vector3 position, float radius, float volume)
 	{
 		float pitch = Mathf.Clamp(1 - 0.5f*radius, 0.25f, 1.25f); 
-		PlaySound (cellRelease, volume, pitch, (Vector2)position);
+		PlaySound (cellRelease, volume, pitch, position);
 	}
 	
 	public void SetFlowStrength(float power)

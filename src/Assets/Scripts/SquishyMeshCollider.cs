@@ -25,7 +25,7 @@ public class SquishyMeshCollider : MonoBehaviour
             Vector3 position = transform.InverseTransformPoint(r.Position);
             Vector3 normal = transform.TransformDirection(nearestSlice.Normal);
 
-            Vector2 vectorToColVertex = (Vector2)(nearestSlice.Point - position);
+            Vector2 vectorToColVertex = nearestSlice.Point - position;
             
             float distanceFromColVertex = vectorToColVertex.magnitude;
             float dot = Vector3.Dot(vectorToColVertex, nearestSlice.Normal);

@@ -73,7 +73,7 @@ public class SquishySphereCollider : MonoBehaviour, IGameplayBehaviour
         {
             BoxCollider b = col as BoxCollider;
             Vector3 position = r.Position;
-            Vector2 vecToCol = (Vector2)(position-transform.position);
+            Vector2 vecToCol = position-transform.position;
             Vector2 normal = vecToCol.normalized;
             float dot = Mathf.Abs(Vector2.Dot(normal,Vector2.up));
             float distanceFromSurface = (vecToCol.magnitude- (dot*b.size.y*0.5f+(1f-dot)*b.size.x*.5f))+.05f;
@@ -115,7 +115,7 @@ public class SquishySphereCollider : MonoBehaviour, IGameplayBehaviour
             if (b != null)
             {
                 Vector3 position = b.Position;
-                Vector2 vecToCol = (Vector2)(position - transform.position);
+                Vector2 vecToCol = position - transform.position;
                 Vector2 normal = vecToCol.normalized;                float distanceFromSurface = vecToCol.magnitude - b.Radius;
                 
                 float p = Mathf.Clamp01(1 - distanceFromSurface / sphereCollider.radius);

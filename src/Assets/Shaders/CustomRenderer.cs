@@ -174,17 +174,12 @@ public class CustomRenderer : MonoBehaviour, IGameplayBehaviour
 
         if (activeLightCount > LIGHT_COUNT || forceUpdate || dynamic)
         {
-            bool found = false;
+            bool lightsChanged = false;
             for (int i = 0; i < lights.Length; i++)
             {
-                bool found2 = false;
-                if (lights[i] == previousLights[i])
-                {
-                    found2 = true;
-                }
-                if (!found2) found = true;
+                if (lights[i] != previousLights[i]) lightsChanged = true;
             }
-            if (found || forceUpdate)
+            if (lightsChanged || forceUpdate)
             {
                 if (lights[0] != null)
                 {
