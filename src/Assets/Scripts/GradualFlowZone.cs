@@ -73,10 +73,10 @@ public class GradualFlowZone: FlowZone, IGameplayBehaviour
 					Vector2 origin = new Vector2(rayStart.x, verticalStep);
 					flowPower = GetFlow(origin).magnitude/maxPower;
 
-					Vector2 direction = new Vector2(rayStart.x + flowPower * 0.2f + 0.05f, verticalStep);
+					Vector2 lineEnd = new Vector2(rayStart.x + flowPower * 0.2f + 0.05f, verticalStep);
 				
 					Gizmos.color = new Color(flowPower, 1, 1);
-					Gizmos.DrawLine(transform.TransformPoint(origin), transform.TransformPoint(direction));
+					Gizmos.DrawLine(transform.TransformPoint(origin), transform.TransformPoint(lineEnd));
 
 					verticalStep += dimensions.y/numVerticalSteps;
 				}

@@ -37,11 +37,11 @@ public class LevelManager : MonoBehaviour
 		{
 			if (m[i].deathIDX == -1)
 			{
-				bool found = true;
+				bool idFree = true;
 				for (int j = 0; j < m.Length; j++)
 					if (i == m[j].deathIDX)
-						found = false;
-				if (found)
+						idFree = false;
+				if (idFree)
 				{
 					m[i].deathIDX = i;
 					m[i].gameObject.name = "MosquitoDeath-" + i;
@@ -56,11 +56,11 @@ public class LevelManager : MonoBehaviour
 		{
 			if (dz[i].deathIDX == -1)
 			{
-				bool found = true;
+				bool idFree = true;
 				for (int j = 0; j < dz.Length; j++)
 					if (i == dz[j].deathIDX)
-						found = false;
-				if (found)
+						idFree = false;
+				if (idFree)
 				{
 					dz[i].deathIDX = i;
 					dz[i].gameObject.name = "EnvironmentDeath-" + i;

@@ -122,7 +122,7 @@ public class MosquitoControl : RigidbodyControl, IGameplayBehaviour
 				
 				Vector2 playerPosition = PlayerControl.Instance.Position;
 				
-				Vector2 playerDistance = playerPosition - (Vector2)transform.position;
+				Vector2 toPlayer = playerPosition - (Vector2)transform.position;
 				
 				Vector2 currentFacing = new Vector2 (Mathf.Sign (toTarget.x), 0f);
 
@@ -145,7 +145,7 @@ public class MosquitoControl : RigidbodyControl, IGameplayBehaviour
 				currentAngle = Smoothing.SpringSmooth (currentAngle, targetAngle, ref angleSpeed, .25f, Time.deltaTime);
 				transform.rotation = Quaternion.AngleAxis (currentAngle, Vector3.up);
 				
-				float dot = Vector2.Dot(facingDirection, playerDistance);
+				float dot = Vector2.Dot(facingDirection, toPlayer);
 				
 				mosquitoAnimator.SetBool("Attack", false);
 				
@@ -173,9 +173,9 @@ public class MosquitoControl : RigidbodyControl, IGameplayBehaviour
 						targetPosition = mosquitoTrack.GetPosition(trackPosition);
 						toTarget = this.targetPosition - currentPosition;
 						
-						if (dot > 0f && !PlayerControl.Instance.InMosquitoNet && playerDistance.magnitude < mosquitoTrack.ChaseDistance) {
-								float  distToStart = mosquitoTrack.GetClosestPoint(currentPosition).distance;
-								if (distToStart < mosquitoTrack.ChaseDistance) {
+						if (dot > 0f && !PlayerControl.Instance.InMosquitoNet && toPlayer.magnitude < mosquitoTrack.ChaseDistance) {
+								float  distToTrack = mosquitoTrack.GetClosestPoint(currentPosition).distance;
+								if (distToTrack < mosquitoTrack.ChaseDistance) {
 										mode = MosquitoMode.Pursuit;
 								}
 						}
@@ -191,9 +191,9 @@ public class MosquitoControl : RigidbodyControl, IGameplayBehaviour
 						
 						// Determine if we've left the track, if so, return to patrol
 						ClosestPoint2D closestPoint = mosquitoTrack.GetClosestPoint(currentPosition);
-						float distToStart = closestPoint.distance;
+						float distToTrack = closestPoint.distance;
 						float distToTarget = toTarget.magnitude; 
-						if (distToStart > mosquitoTrack.ChaseDistance + 2f || distToTarget > mosquitoTrack.ChaseDistance + 2f 
+						if (distToTrack > mosquitoTrack.ChaseDistance + 2f || distToTarget > mosquitoTrack.ChaseDistance + 2f 
 						    || PlayerControl.Instance.InMosquitoNet) {
 								
 								trackPosition = closestPoint.t;

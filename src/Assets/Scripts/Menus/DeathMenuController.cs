@@ -53,8 +53,8 @@ public class DeathMenuController: MenuController
 
     void Start()
     {
-        onQuit.OnGestureRecognized += GotoHome;
-        onResume.OnGestureRecognized += UnPause;
+        onQuit.OnGestureRecognized += GotoLevelSelect;
+        onResume.OnGestureRecognized += Retry;
         onGive.OnGestureRecognized += Donate;
     }
 
@@ -136,13 +136,13 @@ public class DeathMenuController: MenuController
         }
     }
     
-    void GotoHome(int idx)
+    void GotoLevelSelect(int idx)
     {
         if(!transitioning)
             GameManager.Instance.LevelSelect();
     }
 
-    void UnPause(int idx)
+    void Retry(int idx)
     {
         if(!transitioning)
             GameManager.Instance.ReloadLevel();

@@ -16,7 +16,7 @@ public class PauseMenuController : MenuController {
 
 	// Use this for initialization
 	void Start () {
-		onQuit.OnGestureRecognized += GotoHome;
+		onQuit.OnGestureRecognized += GotoLevelSelect;
 		onResume.OnGestureRecognized += UnPause;
 		onRestart.OnGestureRecognized += Restart;
 	}
@@ -45,7 +45,7 @@ public class PauseMenuController : MenuController {
 		}
 	}
 	
-	private void GotoHome( int idx ) {
+	private void GotoLevelSelect( int idx ) {
 		if (!transitioning) {
 			GameManager.Instance.LevelSelect();
 		}
