@@ -42,6 +42,10 @@ public enum CurveType
     Open,
     Closed
 }
+// These are the states concerned with navigation through the different game
+// menus (the states refer to what the game is doing; Game in this context
+// meaning "all segments of the game proper, that is, playing a level,
+// successfully or not"):
 public enum MenuState
 {
     None = 0,

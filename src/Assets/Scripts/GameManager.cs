@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections;
 using raldatec;
 
-// These are the states concerned with navigation through the different game
-// menus (the states refer to what the game is doing; Game in this context
-// meaning "all segments of the game proper, that is, playing a level,
-// successfully or not"):
 public class GameManager : MonoBehaviour {
 	private enum GameLanguage {
 		English,

@@ -116,7 +116,8 @@ public class SquishySphereCollider : MonoBehaviour, IGameplayBehaviour
             {
                 Vector3 position = b.Position;
                 Vector2 vecToCol = position - transform.position;
-                Vector2 normal = vecToCol.normalized;                float distanceFromSurface = vecToCol.magnitude - b.Radius;
+                Vector2 normal = vecToCol.normalized;
+                float distanceFromSurface = vecToCol.magnitude - b.Radius;
                 
                 float p = Mathf.Clamp01(1 - distanceFromSurface / sphereCollider.radius);
                 b.Repel(normal * force * p);
