@@ -38,7 +38,7 @@ static class InLevel
 public class LevelTests
 {
     static PlayerControl P { get { return PlayerControl.Instance; } }
-    // ---- job 5: play ----
+    // ---- play ----
 
     [Fact]
     public void Play_JoystickWalksAndJumpButtonJumpsDoubleJumpsFlutters()
@@ -94,7 +94,7 @@ public class LevelTests
             Assert.Contains("Movie: GameMiddle.m4v", play.ToLevel(1, 0));
     }
 
-    // ---- job 6: level elements ----
+    // ---- level elements ----
 
     [Fact]
     public void Elements_SquishyFloorHoldsPlayerUp()
@@ -241,7 +241,7 @@ public class LevelTests
         }
     }
 
-    // ---- job 7: hazards and death ----
+    // ---- hazards and death ----
 
     [Fact]
     public void Hazards_MosquitoPatrolsThenPursuesAndKills()
@@ -345,7 +345,7 @@ public class LevelTests
         }
     }
 
-    // ---- job 9: level complete ----
+    // ---- level complete ----
 
     [Fact]
     public void Complete_ExitSavesBearsAndNextTurnsThenGoesOn()
@@ -422,7 +422,7 @@ public class LevelTests
         }
     }
 
-    // ---- job 12: music and sound ----
+    // ---- music and sound ----
 
     [Fact]
     public void Sound_LevelCrossFadesToItsTrack()
@@ -501,7 +501,7 @@ public class LevelTests
         }
     }
 
-    // ---- job 14: UI animation parts ----
+    // ---- UI animation parts ----
 
     [Fact]
     public void Ui_TimelineSlidesItsNodeOnLeftClickAndBackOnRightClickOnlyOnTheAnimatedAxis()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules the menu jobs rest on, where they could really break.
+// The rules the menus rest on, where they could really break.
 public class MenuRuleTests
 {
     static string Stars(int world, int level, int stars) { return "W:" + world + "_L:" + level + "_Stars=" + stars + "\n"; }

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The menu jobs of DESIGN.md (1-4, 8, 10, 11, 13), each driven as a player would through the start.
+// The menus, start-up and save data, each driven as a player would through the start.
 public class MenuTests
 {
     // A UI node under GUIRoot by its path of names, shown or not, e.g. "optionsMenu/group/audioControlsText".
@@ -19,7 +19,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job01_StartUpShowsProgressThenHomeWithOldSaveMovedOptionsAppliedAndMusic()
+    public void StartUp_ShowsProgressThenHomeWithOldSaveMovedOptionsAppliedAndMusic()
     {
         using (Play play = new Play("W:0_L:1_Stars=2\nAudioEnabled=0\nScreenControls=0"))
         {
@@ -53,7 +53,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job02_HomeLogosOpenPagesWithAnalyticsOptionsAndPlay()
+    public void Home_LogosOpenPagesWithAnalyticsOptionsAndPlay()
     {
         using (Play play = new Play())
         {
@@ -73,7 +73,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job03_WorldSelectShowsCompletionAndBearTotalThenBackAndWorld()
+    public void WorldSelect_ShowsCompletionAndBearTotalThenBackAndWorld()
     {
         using (Play play = new Play("VERSION=2\nW:0_L:0_Stars=3\nW:0_L:1_Stars=2\nW:1_L:0_Stars=1"))
         {
@@ -92,7 +92,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job04_LevelSelectShowsBearsAndLocksWigglesLockedAndStartsOpen()
+    public void LevelSelect_ShowsBearsAndLocksWigglesLockedAndStartsOpen()
     {
         using (Play play = new Play("VERSION=2\nW:0_L:0_Stars=2"))
         {
@@ -126,7 +126,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job08_PauseResumesRestartsQuitsAndNamesTheLevel()
+    public void Pause_ResumesRestartsQuitsAndNamesTheLevel()
     {
         string saved = "VERSION=2\n" + string.Join("\n", Enumerable.Range(0, 8).Select(l => "W:0_L:" + l + "_Stars=3"));
         using (Play play = new Play(saved))
@@ -154,7 +154,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job10_OptionsToggleResetOnThirdTapRollCreditsAndLastAcrossStarts()
+    public void Options_ToggleResetOnThirdTapRollCreditsAndLastAcrossStarts()
     {
         string saved;
         using (Play play = new Play("VERSION=2\nW:0_L:0_Stars=3"))
@@ -198,7 +198,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job11_CreditsPagesFadeInTurnLastLongestThenHomeAndSkipGoesHome()
+    public void Credits_PagesFadeInTurnLastLongestThenHomeAndSkipGoesHome()
     {
         using (Play play = new Play())
         {
@@ -231,7 +231,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job13_SaveDataKeepsBestBearsTotalsAndUnlocks()
+    public void SaveData_KeepsBestBearsTotalsAndUnlocks()
     {
         using (Play play = new Play("VERSION=2"))
         {
